@@ -22,7 +22,7 @@ namespace Welravia.Web.Utils
             {
                 Directory.CreateDirectory(folder);
                 File.AppendAllText(Path.Combine(folder, "error.log"),
-                    string.Format("{0:u}{1}{2}{3}{2}{2}", DateTime.Now, url, Environment.NewLine, ex));
+                    string.Format("{0:u}{1}{2}{3}{2}{2}", DateTime.UtcNow, url, Environment.NewLine, ex));
             }
             if (rethrow)
             {
