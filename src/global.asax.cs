@@ -1,6 +1,5 @@
 using System;
 using System.Web;
-using System.Web.Security;
 using System.Web.SessionState;
 using Welravia.Web.Utils;
 
@@ -25,7 +24,7 @@ namespace ASP
             {
                 // No request exists during start-up, so the context argument is null; a failure is
                 // logged and start-up continues.
-                CUtils.Log(ex, (HttpContext)null, false);
+                CUtils.Log(ex, null, false);
             }
         }// event
         void Application_End(Object sender, EventArgs e)
@@ -70,15 +69,15 @@ namespace ASP
                     // Clearing the error before redirecting stops ASP.NET from also rendering its
                     // own error page.
                     Server.ClearError();
-                    if (bErrorRedirected && (isFileUploadSizeExceedingLimit != false))
+                    if (bErrorRedirected && isFileUploadSizeExceedingLimit)
                     {
                         // The original path and query are passed along so the error page can
                         // mention where the failure happened; both values are URL-encoded so that
                         // '&' or '?' inside them cannot break the query string.
                         Response.Redirect(string.Format("{0}error/default.aspx?from={1}&type={2}",
                                                     CAppManager.SiteURL,
-                                                        Welravia.Web.Utils.CUtils.URLEncode(HttpContext.Current.Request.Url.PathAndQuery),
-                                                            Welravia.Web.Utils.CUtils.URLEncode(sErrorType)), true);
+                                                        CUtils.URLEncode(HttpContext.Current.Request.Url.PathAndQuery),
+                                                            CUtils.URLEncode(sErrorType)), true);
                     }
                     else if (!bErrorRedirected)
                     {
